@@ -87,6 +87,9 @@ namespace FlipPad
                 first.SaveAdd(encoderParameters);
             } catch (Exception ex) {
                 Console.WriteLine(ex);
+                // Only a missing SaveAdd (libgdiplus) still leaves page 1 saved; any other
+                // failure must reach the caller.
+                if (!(ex is NotImplementedException)) throw;
             }
         }
 
@@ -109,9 +112,11 @@ namespace FlipPad
         {
             var new_page = NewPad(w, h);
             var bm = (Bitmap)(object)PadManager.LoadImage(filename);
+            if (bm == null) return new_page;
             var graphics = Graphics.FromImage(new_page);
 
             graphics.DrawImage(bm, 0, 0);
+            graphics.Dispose();
 
             // AddPage appends after the current page and advances to it, so the file's frame order
             // is kept.
@@ -121,7 +126,9 @@ namespace FlipPad
                 var page = AddPage();
                 graphics = Graphics.FromImage(page);
                 graphics.DrawImage(bm, 0, 0);
+                graphics.Dispose();
             }
+            bm.Dispose();
                 
             _currentPage = 0;
             return new_page;
@@ -186,7 +193,7 @@ namespace FlipPad
             var new_page = NewPage();
             if (_currentPage == _pages.Count - 1)
             {
-                _pages.Add(new_page);
+                _pages.Insert(_currentPage, new_page);
             }
             else
             {

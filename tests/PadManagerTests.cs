@@ -72,7 +72,7 @@ namespace FlipPad.Tests
         }
 
         [Fact]
-        public void InsertPageOnAMiddlePageTakesItsPlace()
+        public void InsertPageOnAMiddleOrTheLastPageTakesItsPlace()
         {
             var pad = new PadManager();
             var first = pad.NewPad(4, 4);
@@ -84,6 +84,13 @@ namespace FlipPad.Tests
 
             Assert.Equal(new object[] { first, inserted, middle, last }, pad.GetPad().ToArray());
             Assert.Same(first, pad.GetPrevPage());
+
+            pad.NextPage();
+            pad.NextPage();
+            var beforeLast = pad.InsertPage();
+
+            Assert.Equal(new object[] { first, inserted, middle, beforeLast, last }, pad.GetPad().ToArray());
+            Assert.Same(middle, pad.GetPrevPage());
         }
 
         [Fact]
@@ -147,6 +154,8 @@ namespace FlipPad.Tests
             var saved = (Bitmap)PadManager.LoadImage(path);
             Assert.Equal(new Size(5, 3), saved.Size);
             Assert.Equal(Color.Blue.ToArgb(), saved.GetPixel(1, 1).ToArgb());
+
+            Assert.ThrowsAny<Exception>(() => pad.SaveCurrentPad(Path.Combine(_dir, "no-folder", "pad.tif")));
         }
 
         [Fact]
@@ -167,6 +176,12 @@ namespace FlipPad.Tests
             }
             Assert.Same(pages[0], page);
             Assert.Null(pad.GetPrevPage());
+
+            var blank = pad.EditPad(Path.Combine(_dir, "missing.tif"), 4, 3);
+
+            Assert.Single(pad.GetPad());
+            Assert.Same(blank, pad.GetPad()[0]);
+            Assert.Equal(new Size(4, 3), blank.Size);
         }
 
         [Fact]
