@@ -111,7 +111,7 @@ namespace FlipPad
         public Bitmap EditPad(string filename, int w, int h)
         {
             var new_page = NewPad(w, h);
-            var bm = (Bitmap)(object)PadManager.LoadImage(filename);
+            var bm = (Bitmap)PadManager.LoadImage(filename);
             if (bm == null) return new_page;
             var graphics = Graphics.FromImage(new_page);
 
