@@ -1,9 +1,4 @@
 using System;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
-using System.Windows.Forms;
-using Microsoft.Win32.SafeHandles;
-using System.Xml.Serialization;
 
 namespace FlipPad
 {
