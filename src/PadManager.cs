@@ -27,14 +27,14 @@ namespace FlipPad
 
         public void SaveCurrentPad(string path)
         {
-            var l = new List<Bitmap>();
+            var frames = new List<Bitmap>();
 
             foreach (Bitmap b in _pages)
             {
-                l.Add(b);
+                frames.Add(b);
             }
 
-            SaveToTiff(l, path);
+            SaveToTiff(frames, path);
         }
 
         /// <summary>
